@@ -64,7 +64,7 @@ namespace SuperwindV
             {
                 affectTrains.Bool = true;
                 windDirection.Int = 0;
-                windDirection.Float = 1;
+                windStrength.Float = 1;
             }
 
             // Config.Read runs inside ReloadMenu, so this check sees IsMenu as it stood before
@@ -103,6 +103,8 @@ namespace SuperwindV
             main.isGradient = true;
             main.GradientColor1 = Config.GradientColor1;
             main.GradientColor2 = Config.GradientColor2;
+            main.GradientSteps = Config.MenuGradientSteps;
+            main.offset = Config.MenuOffset;
             main.MenuTitle = Config.MenuTitle;
             main.Description = Config.MenuDescription;
             main.AddItem(new MenuItem("Start wind", () => isWindActive = true));
