@@ -118,7 +118,7 @@ namespace SuperwindV
             pool.AddMenu(main);
             pool.Main = main;
             pool.SwitchMenu(main);
-            // Reopens the menu after a rebuild if the toggle key last left it open. The script
+            // Reopens the menu after a rebuild if the last key left it open. The script
             // waits 200 ms first.
             if (wasMenuActive)
             {
@@ -188,45 +188,7 @@ namespace SuperwindV
 
             World.Weather = Weather.ThunderStorm;
 
-            foreach (var t in World.GetAllEntities())
-            { 
-                // The player and the player's current vehicle are left out here. They are pushed
-                // only through the affectPlayer branch below.
-                if (t != Game.Player.Character && t != Game.Player.Character.CurrentVehicle)
-                {
-                    // Frozen entities are unfrozen so the force can move them.
-                    t.IsPositionFrozen = false;
-                    t.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
-                }
-                if (affectPlayer.Bool)
-                {
-                    if (Game.Player.Character.CurrentVehicle != null)
-                    {
-                        Game.Player.Character.CurrentVehicle.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
-                    }
-
-                    else
-                    {
-                        Game.Player.Character.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
-                    }
-                }
-            }
-
-            // Рагдолл для педов
-            foreach (var p in World.GetAllPeds())
-            {
-                if (p != Game.Player.Character)
-                {
-                    // A 3000 ms ragdoll is reapplied on every tick while the wind is active, so
-                    // peds stay down.
-                    p.Ragdoll(3000, RagdollType.Normal);
-                }
-                if (affectPlayer.Bool)
-                {
-                    Game.Player.Character.Ragdoll(3000, RagdollType.Normal);
-                }
-            }
-
+            // Trains are replaced before the loop below unfreezes them, while they still count as frozen.
             if (affectTrains.Bool)
             {
                 // Замена поездов моделью
@@ -262,18 +224,55 @@ namespace SuperwindV
                     }
                 }
             }
+
+            foreach (var t in World.GetAllEntities())
+            { 
+                // The player and the player's current vehicle are left out here. They are pushed
+                // only through the affectPlayer branch below.
+                if (t != Game.Player.Character && t != Game.Player.Character.CurrentVehicle)
+                {
+                    // Frozen entities are unfrozen so the force can move them.
+                    t.IsPositionFrozen = false;
+                    t.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
+                }
+            }
+
+            if (affectPlayer.Bool)
+            {
+                if (Game.Player.Character.CurrentVehicle != null)
+                {
+                    Game.Player.Character.CurrentVehicle.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
+                }
+
+                else
+                {
+                    Game.Player.Character.ApplyForce(windDir, Vector3.Zero, ForceType.MaxForceRot2);
+                }
+            }
+
+            // Рагдолл для педов
+            foreach (var p in World.GetAllPeds())
+            {
+                if (p != Game.Player.Character)
+                {
+                    // A 3000 ms ragdoll is reapplied on every tick while the wind is active, so
+                    // peds stay down.
+                    p.Ragdoll(3000, RagdollType.Normal);
+                }
+                if (affectPlayer.Bool)
+                {
+                    Game.Player.Character.Ragdoll(3000, RagdollType.Normal);
+                }
+            }
         }
         /// <summary>
-        /// Every key goes to the menu. Pressing the menu key flips wasMenuActive, which ReloadMenu
-        /// uses to decide whether to reopen.
+        /// Every key goes to the menu. wasMenuActive then follows whether the menu key or Back left
+        /// the menu open, which ReloadMenu uses to decide whether to reopen.
         /// </summary>
         void KeyStroke(object sender, KeyEventArgs e)
         {
             main.OnKeyDown(e);
-            if (e.KeyCode == Config.MenuKey)
-            {
-                wasMenuActive = !wasMenuActive;
-            }
+            wasMenuActive = pool.IsActive;
         }
 
         /// <summary>
