@@ -67,8 +67,8 @@ namespace SuperwindV
                 windStrength.Float = 1;
             }
 
-            // Config.Read runs inside ReloadMenu, so this check sees IsMenu as it stood before
-            // that read.
+            // Read first so this check sees IsMenu from config.ini; ReloadMenu reads it again.
+            Config.Read();
             if (Config.IsMenu)
             {
                 ReloadMenu();
@@ -129,7 +129,7 @@ namespace SuperwindV
 
         void Loop(object sender, EventArgs e)
         {
-            pool.ProcessMenus();
+            pool?.ProcessMenus();
 
             // The siren is updated only when the siren toggle or the wind state changes, not on
             // every tick.
@@ -271,8 +271,8 @@ namespace SuperwindV
         /// </summary>
         void KeyStroke(object sender, KeyEventArgs e)
         {
-            main.OnKeyDown(e);
-            wasMenuActive = pool.IsActive;
+            main?.OnKeyDown(e);
+            wasMenuActive = pool?.IsActive == true;
         }
 
         /// <summary>

@@ -269,6 +269,10 @@ namespace SuperwindV.Tests
             Assert.Equal(new[] { 50, 60, 70, 80 }, new[] { TitleBox[3].R, TitleBox[3].G, TitleBox[3].B, TitleBox[3].A });
             Assert.Equal(0.115f, Text("Start wind").X, 4);
             Assert.Equal(0.265f, Text("Start wind").Y, 4);
+            Program.Scripts.Single().Abort();
+            Start("IsMenu=False");
+            Press(Keys.F9, Keys.Return);
+            Assert.Empty(Function.Drawn);
         }
 
         [Fact]
