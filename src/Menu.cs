@@ -68,7 +68,7 @@ namespace SuperwindV
         /// Raised after a key has already changed Int, Float or Bool, so handlers read the new
         /// value.
         /// </summary>
-        public void OnValueChanged_priv_()
+        public void RaiseValueChanged()
         {
             if (OnValueChanged != null) OnValueChanged(this, EventArgs.Empty);
         }
@@ -224,7 +224,7 @@ namespace SuperwindV
 
             // Draw the menu
 
-            float s = TitleScale * 1.75f;
+            float titleTextScale = TitleScale * 1.75f;
 
             if (isGradient)
             {
@@ -234,10 +234,10 @@ namespace SuperwindV
                        GradientColor1, GradientColor2);
 
                 // Menu title shadow
-                DrawText(MenuTitle, 0.11199999f + offset.X + 0.01f, 0.022f + TitleYOffset + offset.Y, s, s, 0, 0, 0, 255, true, TitleFont, TitleOutline);
+                DrawText(MenuTitle, 0.11199999f + offset.X + 0.01f, 0.022f + TitleYOffset + offset.Y, titleTextScale, titleTextScale, 0, 0, 0, 255, true, TitleFont, TitleOutline);
 
                 // Menu title
-                DrawText(MenuTitle, 0.11f + offset.X + 0.01f, 0.02f + TitleYOffset + offset.Y, s, s, MenuTitleColor[0], MenuTitleColor[1], MenuTitleColor[2], MenuTitleColor[3], true, TitleFont, TitleOutline);
+                DrawText(MenuTitle, 0.11f + offset.X + 0.01f, 0.02f + TitleYOffset + offset.Y, titleTextScale, titleTextScale, MenuTitleColor[0], MenuTitleColor[1], MenuTitleColor[2], MenuTitleColor[3], true, TitleFont, TitleOutline);
             }
             else
             {
@@ -246,7 +246,7 @@ namespace SuperwindV
                     MenuColor[0], MenuColor[1], MenuColor[2], MenuColor[3]);
 
                 // Menu title
-                DrawText(MenuTitle, 0.11f + offset.X + 0.01f, 0.02f + TitleYOffset + offset.Y, s, s, MenuTitleColor[0], MenuTitleColor[1], MenuTitleColor[2], MenuTitleColor[3], true, TitleFont, TitleOutline);
+                DrawText(MenuTitle, 0.11f + offset.X + 0.01f, 0.02f + TitleYOffset + offset.Y, titleTextScale, titleTextScale, MenuTitleColor[0], MenuTitleColor[1], MenuTitleColor[2], MenuTitleColor[3], true, TitleFont, TitleOutline);
             }
 
             // Menu description box
@@ -457,7 +457,7 @@ namespace SuperwindV
                 else if (Items[SelectedIndex].Mode == UIItemMode.Bool)
                 {
                     Items[SelectedIndex].Bool = !Items[SelectedIndex].Bool;
-                    Items[SelectedIndex].OnValueChanged_priv_();
+                    Items[SelectedIndex].RaiseValueChanged();
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
                 }
             }
@@ -476,7 +476,7 @@ namespace SuperwindV
                         Items[SelectedIndex].Int = (int)Items[SelectedIndex].minValue;
                     }
 
-                    Items[SelectedIndex].OnValueChanged_priv_();
+                    Items[SelectedIndex].RaiseValueChanged();
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
 
                 }
@@ -485,7 +485,7 @@ namespace SuperwindV
                 if (Items[SelectedIndex].Mode == UIItemMode.Float)
                 {
                     Items[SelectedIndex].Float += Items[SelectedIndex].scrollStrength;
-                    Items[SelectedIndex].OnValueChanged_priv_();
+                    Items[SelectedIndex].RaiseValueChanged();
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
                 }
             }
@@ -502,14 +502,14 @@ namespace SuperwindV
                         Items[SelectedIndex].Int = (int)Items[SelectedIndex].maxValue;
                     }
 
-                    Items[SelectedIndex].OnValueChanged_priv_();
+                    Items[SelectedIndex].RaiseValueChanged();
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
 
                 }
                 if (Items[SelectedIndex].Mode == UIItemMode.Float)
                 {
                     Items[SelectedIndex].Float -= Items[SelectedIndex].scrollStrength;
-                    Items[SelectedIndex].OnValueChanged_priv_();
+                    Items[SelectedIndex].RaiseValueChanged();
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
                 }
             }
