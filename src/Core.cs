@@ -35,8 +35,8 @@ namespace SuperwindV
         SoundPlayer sirenPlayer;
         bool wasMenuActive;
         Vector3 windDir = Vector3.WorldNorth;
-        bool sirens = false;
-        bool windcheck = false;
+        bool wereSirensOn = false;
+        bool wasWindActive = false;
         public Core()
         {
             affectPlayer = new MenuItem("Affect Player", null, UIItemMode.Bool);
@@ -133,17 +133,17 @@ namespace SuperwindV
 
             // The siren is updated only when the siren toggle or the wind state changes, not on
             // every tick.
-            if(sirens != playSirens.Bool)
+            if(wereSirensOn != playSirens.Bool)
             {
-                PlaySirensValueChanged();
-                sirens = playSirens.Bool;
+                UpdateSiren();
+                wereSirensOn = playSirens.Bool;
             }
-            if(windcheck != isWindActive)
+            if(wasWindActive != isWindActive)
             {
-                PlaySirensValueChanged();
-                windcheck = isWindActive;
+                UpdateSiren();
+                wasWindActive = isWindActive;
                 // Clear weather is set once, on the tick the wind stops.
-                if(!windcheck) World.Weather = Weather.Clear;
+                if(!wasWindActive) World.Weather = Weather.Clear;
             }
 
             if (isWindActive) SimulateWind();
@@ -155,7 +155,7 @@ namespace SuperwindV
             caches.Add(windDirection.Int.ToString());
             caches.Add(windStrength.Float.ToString());
             // The cache is rewritten every tick, in the same line order the constructor reads.
-            File.WriteAllLines(cachepath, caches.ToArray());
+            File.WriteAllLines(cachepath, caches);
         }
 
         void SimulateWind()
@@ -203,20 +203,20 @@ namespace SuperwindV
                         {
                             // The copy takes the model, position, heading, rotation, colours and
                             // velocity of the original.
-                            Vehicle veh2 = World.CreateVehicle(v.Model, v.Position, v.Heading);
-                            veh2.Rotation = v.Rotation;
+                            Vehicle replacement = World.CreateVehicle(v.Model, v.Position, v.Heading);
+                            replacement.Rotation = v.Rotation;
 
                             if (v.Mods.IsPrimaryColorCustom)
-                                veh2.Mods.CustomPrimaryColor = v.Mods.CustomPrimaryColor;
+                                replacement.Mods.CustomPrimaryColor = v.Mods.CustomPrimaryColor;
                             else
-                                veh2.Mods.PrimaryColor = v.Mods.PrimaryColor;
+                                replacement.Mods.PrimaryColor = v.Mods.PrimaryColor;
 
                             if (v.Mods.IsSecondaryColorCustom)
-                                veh2.Mods.CustomSecondaryColor = v.Mods.CustomSecondaryColor;
+                                replacement.Mods.CustomSecondaryColor = v.Mods.CustomSecondaryColor;
                             else
-                                veh2.Mods.SecondaryColor = v.Mods.SecondaryColor;
+                                replacement.Mods.SecondaryColor = v.Mods.SecondaryColor;
 
-                            veh2.Velocity = v.Velocity;
+                            replacement.Velocity = v.Velocity;
 
                             v.IsVisible = false;
                             v.IsCollisionEnabled = false;
@@ -279,7 +279,7 @@ namespace SuperwindV
         /// Loops the siren while the wind is active and sirens are on, and stops it otherwise. Does
         /// nothing if siren2.wav was not found.
         /// </summary>
-        void PlaySirensValueChanged()
+        void UpdateSiren()
         {
             if (sirenPlayer == null) return;
 
@@ -327,12 +327,12 @@ namespace SuperwindV
         /// <summary>
         /// The array must have at least four elements, or indexing throws.
         /// </summary>
-        public IntColor(int[] _int4)
+        public IntColor(int[] rgba)
         {
-            R = _int4[0];
-            G = _int4[1];
-            B = _int4[2];
-            A = _int4[3];
+            R = rgba[0];
+            G = rgba[1];
+            B = rgba[2];
+            A = rgba[3];
         }
         public IntColor(int R, int G,int B,int A)
         {
