@@ -42,8 +42,7 @@ namespace SuperwindV
         {
             // File.ReadAllLines throws if config.ini is missing, and nothing here catches it, so
             // the exception reaches the caller.
-            string[] configLines = File.ReadAllLines(path);
-            foreach (var item in configLines)
+            foreach (var item in File.ReadAllLines(path))
             {
                 // Keys and values are not trimmed. "ResX = 1920" gives the key "ResX " and matches
                 // nothing.
