@@ -22,7 +22,7 @@ namespace SuperwindV.Tests
     /// Each test starts the mod as the host does, on the copies of config.ini and siren2.wav in the
     /// output, and puts back what it changes.
     /// </summary>
-    public class JobTests : IDisposable
+    public class ScriptTests : IDisposable
     {
         static readonly string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SuperwindV");
         static readonly string configPath = Path.Combine(dir, "config.ini");
@@ -30,7 +30,7 @@ namespace SuperwindV.Tests
         static readonly string sirenPath = Path.Combine(dir, "siren2.wav");
         readonly string config = File.ReadAllText(configPath);
 
-        public JobTests()
+        public ScriptTests()
         {
             File.Delete(cachePath);
             Program.BuildWorld();
